@@ -9,7 +9,7 @@ using UnityEngine.Events;
 /// local file.
 /// </summary>
 [RequireComponent (typeof (UnityEngine.UI.RawImage))]
-public class SmallClick : MonoBehaviour, IPointerClickHandler
+public class SmallClick : MonoBehaviour, IPointerClickHandler, IMoreGameInterface
 {
 	[Tooltip("是否自动加载，如果为false，需要调用RequestButtonInfo请求加载")]
 	public bool AutoLoad = true;

@@ -134,8 +134,8 @@ public class UnlockManager
 
     public void SaveMapSceneUnlocked(string id)
     {
-        // Writes a string under "New_" + id, a key that GetMapSceneUnlockStatus does not read.
-        PlayerPrefs.SetString("New_" + id, System.DateTime.Now.Ticks.ToString());
+        // Saved under id in whole minutes, the key and formula GetMapSceneUnlockStatus reads.
+        PlayerPrefs.SetInt(id, (int)((System.DateTime.Now.Ticks * (0.0000001f)) / 60));
         PlayerPrefs.Save();
     }
 
