@@ -356,7 +356,6 @@ namespace UnityEngine
         internal static Object Clone(Object original)
         {
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
-            if (srcGo == null) return CloneAsset(original);
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
             GameObject dst = CloneObject(srcGo, map, pairs);
@@ -366,14 +365,6 @@ namespace UnityEngine
             Register(dst);
             if (dst.activeInHierarchy) AwakenTree(dst);
             return original is Component ? map[original] : dst;
-        }
-
-        static Object CloneAsset(Object original)
-        {
-            MethodInfo mc = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
-            Object copy = (Object)mc.Invoke(original, null);
-            copy.name = original.name + "(Clone)";
-            return copy;
         }
 
         static GameObject CloneObject(GameObject src, Dictionary<Object, Object> map, List<KeyValuePair<Component, Component>> pairs)

@@ -18,8 +18,6 @@ namespace UnityEngine
 
     public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
 
-    public struct Touch { }
-
     public static class Input
     {
         internal static Vector2 s_Position;
@@ -106,8 +104,6 @@ namespace UnityEngine
             s_Values = new Dictionary<string, string[]>();
             if (File.Exists(FilePath)) File.Delete(FilePath);
         }
-        // Host: forget what is in memory, as a new run of the game does, and read the file again.
-        internal static void Reload() { s_Values = null; }
     }
 
     public static class Resources
