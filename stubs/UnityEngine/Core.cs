@@ -209,7 +209,7 @@ namespace UnityEngine
             {
                 if (m_Enabled == value) return;
                 m_Enabled = value;
-                if (m_Awoken && m_GameObject.activeInHierarchy) EngineHost.Call(this, value ? "OnEnable" : "OnDisable", null);
+                if (m_Awoken && m_GameObject.activeInHierarchy) EngineHost.Message(this, value ? "OnEnable" : "OnDisable");
             }
         }
         public bool isActiveAndEnabled { get { return !m_Destroyed && m_Enabled && m_GameObject.activeInHierarchy; } }

@@ -132,13 +132,12 @@ namespace UnityEngine
                 if (!mb.m_Started && mb.m_Awoken && mb.isActiveAndEnabled)
                 {
                     mb.m_Started = true;
-                    object r = Invoke(mb, "Start", null);
-                    if (r is IEnumerator) mb.StartCoroutine((IEnumerator)r);
+                    Message(mb, "Start");
                 }
             }
             foreach (MonoBehaviour mb in Behaviours())
             {
-                if (mb.m_Started && mb.isActiveAndEnabled) Invoke(mb, "Update", null);
+                if (mb.m_Started && mb.isActiveAndEnabled) Message(mb, "Update");
             }
             foreach (PendingInvoke inv in s_Invokes.ToArray())
             {
@@ -237,26 +236,21 @@ namespace UnityEngine
             return m;
         }
 
-        static object Invoke(Component c, string name, object arg)
-        {
-            MethodInfo m = FindMethod(c.GetType(), name, false);
-            try
-            {
-                return m == null ? null : m.Invoke(c, null);
-            }
-            catch (TargetInvocationException e)
-            {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                return null;
-            }
-        }
-
         // Calls a method by name with the argument, or with none when it takes none.
         internal static bool Call(Component c, string name, object arg)
         {
             MethodInfo m = arg != null ? FindMethod(c.GetType(), name, true) : null;
             if (m == null) m = FindMethod(c.GetType(), name, false);
             if (m == null && arg == null) m = FindMethod(c.GetType(), name, true);
+            return Run(c, m, arg);
+        }
+
+        // An engine message (Awake, Start, Update, OnEnable...): a method by name that takes nothing.
+        internal static void Message(Component c, string name) { Run(c, FindMethod(c.GetType(), name, false), null); }
+
+        // A method that returns a routine runs it as a coroutine, as Start may.
+        static bool Run(Component c, MethodInfo m, object arg)
+        {
             if (m == null) return false;
             object[] args = m.GetParameters().Length == 0 ? null : new object[] { arg };
             try
@@ -276,8 +270,8 @@ namespace UnityEngine
             Behaviour b = c as Behaviour;
             if (b == null || b.m_Awoken) return;
             b.m_Awoken = true;
-            if (b is MonoBehaviour) Invoke(b, "Awake", null);
-            if (b.enabled && !b.m_Destroyed && b.gameObject.activeInHierarchy) Invoke(b, "OnEnable", null);
+            if (b is MonoBehaviour) Message(b, "Awake");
+            if (b.enabled && !b.m_Destroyed && b.gameObject.activeInHierarchy) Message(b, "OnEnable");
         }
 
         internal static void ActivationChanged(GameObject go, bool active)
@@ -289,11 +283,11 @@ namespace UnityEngine
                 if (active)
                 {
                     if (!b.m_Awoken) Awaken(b);
-                    else if (b.enabled) Invoke(b, "OnEnable", null);
+                    else if (b.enabled) Message(b, "OnEnable");
                 }
                 else if (b.m_Awoken && b.enabled)
                 {
-                    Invoke(b, "OnDisable", null);
+                    Message(b, "OnDisable");
                 }
             }
             foreach (Transform child in go.transform.m_Children.ToArray())
@@ -339,8 +333,8 @@ namespace UnityEngine
             Behaviour b = c as Behaviour;
             if (b != null && b.m_Awoken)
             {
-                if (active && b.enabled) Invoke(b, "OnDisable", null);
-                Invoke(b, "OnDestroy", null);
+                if (active && b.enabled) Message(b, "OnDisable");
+                Message(b, "OnDestroy");
             }
             c.m_Destroyed = true;
         }

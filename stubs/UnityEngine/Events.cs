@@ -28,7 +28,7 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
         }
 
-        internal UnityEventBase CloneRemappedBase(Func<Object, Object> remap)
+        internal UnityEventBase CloneRemapped(Func<Object, Object> remap)
         {
             UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(GetType());
             foreach (PersistentCall c in m_PersistentCalls)
@@ -37,8 +37,6 @@ namespace UnityEngine.Events
             }
             return copy;
         }
-
-        internal abstract UnityEventBase CloneRemapped(Func<Object, Object> remap);
 
         protected void InvokePersistent(bool hasArg, object eventArg)
         {
@@ -105,8 +103,6 @@ namespace UnityEngine.Events
                 a();
             }
         }
-
-        internal override UnityEventBase CloneRemapped(Func<Object, Object> remap) { return CloneRemappedBase(remap); }
     }
 
     [Serializable]
@@ -126,7 +122,5 @@ namespace UnityEngine.Events
                 a(arg0);
             }
         }
-
-        internal override UnityEventBase CloneRemapped(Func<Object, Object> remap) { return CloneRemappedBase(remap); }
     }
 }
