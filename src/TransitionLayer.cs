@@ -72,6 +72,7 @@ public class TransitionLayer : MonoBehaviour
         phone.position = phoneEndPos + new Vector3(5.5f, 0, 0);
         phone.DOMove(phoneEndPos, 1.5f).SetEase(Ease.OutExpo).OnComplete(() =>
         {
+            if (!call.GetComponent<Button>().enabled) return;
             AudioManager.Instance.PlaySoundEffect("Sound/Phone waiting");
             Sequence sequence = DOTween.Sequence();
             // The ringing loop has no end; the id "call" lets showCall stop it with

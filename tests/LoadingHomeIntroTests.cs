@@ -143,8 +143,10 @@ public class LoadingHomeIntroTests : TestScene
     public void TransitionLayer_TapAnswersAndTheFiveLinesLeadToCarScene()
     {
         TransitionLayer t = Call();
-        EngineHost.RunSeconds(2);
+        // The tap comes while the phone still slides in.
+        EngineHost.RunSeconds(0.2f);
         Assert.False(t.btn_skip.activeSelf);
+        Vector3 callAt = t.call.position;
         Tap(t.call);
         Assert.True(t.endCall.gameObject.activeSelf);
         string[] lines =
@@ -172,10 +174,13 @@ public class LoadingHomeIntroTests : TestScene
                 }
                 last[i] = s;
             }
+            Assert.Equal(callAt, t.call.position);
             return EngineHost.ActiveScene == "CarScene";
         }));
+        EngineHost.RunSeconds(10);
         Assert.Equal(new[] { true, true }, partial);
         Assert.Equal(lines, typed);
+        Assert.Equal(new[] { "CarScene" }, EngineHost.LoadedScenes);
     }
 
     [Fact]
