@@ -1,5 +1,7 @@
 // The start: does the engine's part for the first scene and no more. LoadingScene goes on a new
-// object, frames run until the scene asks for HomeScene, and what happened is printed.
+// object with its inspector values (made-up store ids and links for the iOS, Google Play and
+// Amazon sets, a few food icons), frames run until the scene asks for HomeScene, and what
+// happened is printed.
 using System;
 using UnityEngine;
 
@@ -10,7 +12,15 @@ public static class Program
         GameObject loading = new GameObject("LoadingScene");
         LoadingScene scene = loading.AddComponent<LoadingScene>();
         scene.shakeIts = new Transform[0];
-        scene.kidsfoods = new Transform[0];
+        scene.kidsfoods = new[] { new GameObject("food_slushy").transform, new GameObject("food_cone").transform, new GameObject("food_cup").transform };
+        foreach (string set in new[] { "ios", "gp", "amazon" })
+        {
+            foreach (string key in new[] { "full_version", "all_content", "all_level", "no_ads" })
+            {
+                typeof(LoadingScene).GetField(set + "_" + key).SetValue(scene, "com.example.slushy." + set + "." + key);
+            }
+            typeof(LoadingScene).GetField(set + "_link").SetValue(scene, "https://example.com/slushy/" + set);
+        }
         EngineHost.RunFrame();
         Console.WriteLine("platform: " + Application.platform);
         Console.WriteLine("store ids: full_version='" + UnlockManager.full_version + "' all_content='" + UnlockManager.all_content
