@@ -85,8 +85,8 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject go in s_Objects.ToArray()) if (go.transform.m_Parent == null) DestroyNow(go);
-            s_Objects.Clear();
+            // Repeated until none is left: an OnDestroy may make a new object (a singleton's Instance).
+            while (s_Objects.Count > 0) foreach (GameObject go in s_Objects.ToArray()) if (go.transform.m_Parent == null) DestroyNow(go);
             s_Coroutines.Clear();
             s_Invokes.Clear();
             s_Destroys.Clear();
