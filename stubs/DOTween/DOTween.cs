@@ -28,7 +28,7 @@ namespace DG.Tweening
 
     public enum Ease { Unset, Linear, OutQuad, InBack, OutBack, InOutBack, InExpo, OutExpo }
 
-    public enum AxisConstraint { None = 0, X = 2, Y = 4, Z = 8 }
+    public enum AxisConstraint { None = 0, X = 2, Y = 4 }
 
     public abstract class Tween
     {

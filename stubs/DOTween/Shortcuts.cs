@@ -141,7 +141,6 @@ namespace DG.Tweening
             {
                 case AxisConstraint.X: current.x = v.x; return current;
                 case AxisConstraint.Y: current.y = v.y; return current;
-                case AxisConstraint.Z: current.z = v.z; return current;
                 default: return v;
             }
         }

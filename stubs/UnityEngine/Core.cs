@@ -35,7 +35,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { Destroy(obj, 0); }
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) EngineHost.ScheduleDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) EngineHost.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -43,15 +42,7 @@ namespace UnityEngine
         }
 
         public static Object Instantiate(Object original) { return EngineHost.Clone(original); }
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            Object clone = EngineHost.Clone(original);
-            GameObject go = clone as GameObject ?? (clone as Component)?.gameObject;
-            go.transform.SetParent(parent, false);
-            return clone;
-        }
         public static T Instantiate<T>(T original) where T : Object { return (T)EngineHost.Clone(original); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
     }
 
     public sealed class GameObject : Object
@@ -84,7 +75,6 @@ namespace UnityEngine
         {
             get { return !m_Destroyed && m_Active && (transform.m_Parent == null || transform.m_Parent.gameObject.activeInHierarchy); }
         }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -146,7 +136,6 @@ namespace UnityEngine
             foreach (Transform child in go.transform.m_Children.ToArray()) Collect(child.gameObject, includeInactive, list);
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
         public void SendMessage(string methodName, object value)
         {
             bool received = false;
@@ -189,13 +178,9 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject.transform; } }
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -221,9 +206,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, -1); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { EngineHost.s_Invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string methodName) { EngineHost.s_Invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return EngineHost.s_Invokes.Exists(i => i.owner == this && i.method == methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -232,8 +215,6 @@ namespace UnityEngine
             EngineHost.Step(co);
             return co;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() { foreach (Coroutine co in EngineHost.s_Coroutines) if (co.owner == this) co.done = true; }
     }
 
     public class YieldInstruction { }
@@ -263,10 +244,7 @@ namespace UnityEngine
         public void Reset() { }
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get { return true; } }
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute

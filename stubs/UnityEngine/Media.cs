@@ -10,8 +10,8 @@ using SkiaSharp;
 namespace UnityEngine
 {
     public enum TextureFormat { ARGB32 = 5 }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureWrapMode { Clamp }
+    public enum FilterMode { Bilinear }
 
     public class Texture : Object
     {

@@ -16,7 +16,7 @@ namespace UnityEngine
         public static int frameCount { get { return EngineHost.s_Frame; } }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
@@ -41,7 +41,7 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16
+        LinuxPlayer = 13
     }
 
     public static class Application
@@ -58,7 +58,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { EngineHost.Logs.Add(message + string.Empty); }
-        public static void LogWarning(object message) { EngineHost.Logs.Add("Warning: " + message); }
         public static void LogError(object message) { EngineHost.Logs.Add("Error: " + message); }
     }
 
@@ -90,14 +89,11 @@ namespace UnityEngine
 
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { string v = Get(key, "i"); return v == null ? defaultValue : int.Parse(v); }
-        public static float GetFloat(string key, float defaultValue = 0) { string v = Get(key, "f"); return v == null ? defaultValue : float.Parse(v, System.Globalization.CultureInfo.InvariantCulture); }
         public static string GetString(string key) { return GetString(key, string.Empty); }
         public static string GetString(string key, string defaultValue) { return Get(key, "s") ?? defaultValue; }
         public static void SetInt(string key, int value) { Values[key] = new[] { "i", value.ToString() }; }
-        public static void SetFloat(string key, float value) { Values[key] = new[] { "f", value.ToString(System.Globalization.CultureInfo.InvariantCulture) }; }
         public static void SetString(string key, string value) { Values[key] = new[] { "s", value }; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
         public static void DeleteAll()
         {
@@ -161,7 +157,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
         public RenderTexture targetTexture;
 
@@ -223,7 +218,6 @@ namespace UnityEngine
     {
         public Collider2D collider;
         public Vector2 point;
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics2D
@@ -276,15 +270,9 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name;
-    }
-
     public static class SceneManager
     {
         public static void LoadScene(string sceneName) { EngineHost.LoadScene(sceneName); }
         public static AsyncOperation LoadSceneAsync(string sceneName) { EngineHost.LoadScene(sceneName); return new AsyncOperation(); }
-        public static Scene GetActiveScene() { return new Scene { name = EngineHost.ActiveScene }; }
     }
 }
