@@ -9,15 +9,6 @@ public class LoadingHomeIntroTests : TestScene
 {
     static readonly string[] Keys = { "full_version", "all_content", "all_level", "no_ads", "link" };
 
-    /// <summary>A button at a canvas-pixel point, wired in the inspector to target.method(arg).</summary>
-    static GameObject Btn(Transform parent, string name, float x, float y, Object target, string method, object arg = null)
-    {
-        GameObject go = Make(parent, name, typeof(Image), typeof(Button));
-        ((RectTransform)go.transform).anchoredPosition = new Vector2(x, y);
-        go.GetComponent<Button>().onClick.AddPersistentListener(target, method, arg);
-        return go;
-    }
-
     /// <summary>A loading scene whose inspector ids are " ios_no_ads\t" and so on.</summary>
     static LoadingScene Loading()
     {
@@ -80,16 +71,16 @@ public class LoadingHomeIntroTests : TestScene
         GameObject dlg = EngineHost.CreatePrefab("DailogPrefab", typeof(RectTransform), typeof(DialogManager));
         DialogManager dm = dlg.GetComponent<DialogManager>();
         dm.bg = Make(dlg.transform, "bg", typeof(Image)).transform;
-        Btn(dm.bg, "yes", 0, -100, dm, "yesClick");
+        Btn(dm.bg, "yes", new Vector2(0, -100), dm, "yesClick");
         EngineHost.AddResource("UI/DailogPrefab", dlg);
 
         HomeScene home = new GameObject("HomeScene").AddComponent<HomeScene>();
         home.car = new GameObject("car").transform;
         home.logo = new GameObject("logo").transform;
-        home.btn_play = Btn(canvas, "btn_play", 0, -300, home, "playClick").transform;
-        home.btn_shop = Btn(canvas, "btn_shop", -200, -300, home, "shopClick").transform;
-        Transform privacy = Btn(canvas, "btn_privacy", 200, -300, home, "privacyClick").transform;
-        Transform rate = Btn(canvas, "btn_rate", 200, 300, home, "retausClicl").transform;
+        home.btn_play = Btn(canvas, "btn_play", new Vector2(0, -300), home, "playClick").transform;
+        home.btn_shop = Btn(canvas, "btn_shop", new Vector2(-200, -300), home, "shopClick").transform;
+        Transform privacy = Btn(canvas, "btn_privacy", new Vector2(200, -300), home, "privacyClick").transform;
+        Transform rate = Btn(canvas, "btn_rate", new Vector2(200, 300), home, "retausClicl").transform;
         EngineHost.RunFrame();
         Assert.False(home.btn_play.gameObject.activeSelf);
         EngineHost.RunSeconds(3);
@@ -134,7 +125,7 @@ public class LoadingHomeIntroTests : TestScene
         t.call.gameObject.AddComponent<Button>();
         t.slushyText = Make(t.slushyDialog, "text", typeof(Text)).GetComponent<Text>();
         t.rightText = Make(t.rigthDialog, "text", typeof(Text)).GetComponent<Text>();
-        t.btn_skip = Btn(canvas, "btn_skip", 250, 400, t, "skipClick");
+        t.btn_skip = Btn(canvas, "btn_skip", new Vector2(250, 400), t, "skipClick").gameObject;
         t.btn_skip.SetActive(false);
         return t;
     }
@@ -203,7 +194,7 @@ public class LoadingHomeIntroTests : TestScene
         s.car = Make(s.rootContainer, "car").transform;
         s.wheel0 = Make(s.car, "wheel0").transform;
         s.wheel1 = Make(s.car, "wheel1").transform;
-        s.btn_skip = Btn(canvas, "btn_skip", 250, 400, s, "skipClick");
+        s.btn_skip = Btn(canvas, "btn_skip", new Vector2(250, 400), s, "skipClick").gameObject;
         s.btn_skip.SetActive(false);
         return s;
     }
@@ -244,11 +235,11 @@ public class LoadingHomeIntroTests : TestScene
         view.GetComponent<ScrollRect>().content = content;
         for (int i = 0; i < 4; i++)
         {
-            Btn(content, "cup" + i, i * 120 - 180, 300, s, "chooseCUp", i);
+            Btn(content, "cup" + i, new Vector2(i * 120 - 180, 300), s, "chooseCUp", i);
         }
         GameObject cup = new GameObject("cup", typeof(SpriteRenderer));
         SpriteRenderer cupImage = Make(cup.transform, "cupImage", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-        Transform next = Btn(canvas, "btn_next", 200, -350, s, "nextbtnClick").transform;
+        Transform next = Btn(canvas, "btn_next", new Vector2(200, -350), s, "nextbtnClick").transform;
 
         EngineHost.RunSeconds(1.6f);
         Tap(content.Find("cup3"));

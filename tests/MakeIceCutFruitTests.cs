@@ -14,14 +14,6 @@ public class MakeIceCutFruitTests : TestScene
         return go;
     }
 
-    Button Btn(Transform parent, string name, Vector2 at, MonoBehaviour target, string method, object arg = null)
-    {
-        GameObject go = Make(parent, name, typeof(Image), typeof(Button));
-        ((RectTransform)go.transform).anchoredPosition = at;
-        go.GetComponent<Button>().onClick.AddPersistentListener(target, method, arg);
-        return go.GetComponent<Button>();
-    }
-
     static SpriteRenderer Sr(Transform parent, string name)
     {
         return Make(parent, name, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();

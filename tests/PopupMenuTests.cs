@@ -7,13 +7,6 @@ using Xunit;
 /// <summary>Jobs 14 to 19: rate popup, dialog, slide-out menu, more-games button, store panel, touch scale.</summary>
 public class PopupMenuTests : TestScene
 {
-    static Button Btn(Transform parent, string name, Vector2 at)
-    {
-        GameObject go = Make(parent, name, typeof(Image), typeof(Button));
-        ((RectTransform)go.transform).anchoredPosition = at;
-        return go.GetComponent<Button>();
-    }
-
     // A popup prefab: script on the root, "bg" under it, and one button per click method, wired
     // as the inspector does; the first at bg's centre, the next 150 px to the right.
     static GameObject Popup<T>(string name, Action<T, Transform> setBg, params string[] clicks) where T : Component

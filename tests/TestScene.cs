@@ -36,6 +36,17 @@ public abstract class TestScene
         return EngineHost.CreateChild(parent, name, components);
     }
 
+    /// <summary>A button at a point in its parent's pixels, wired in the inspector to
+    /// target.method(arg) when a target is given.</summary>
+    protected static Button Btn(Transform parent, string name, Vector2 at, UnityEngine.Object target = null, string method = null, object arg = null)
+    {
+        GameObject go = Make(parent, name, typeof(Image), typeof(Button));
+        ((RectTransform)go.transform).anchoredPosition = at;
+        Button button = go.GetComponent<Button>();
+        if (target != null) button.onClick.AddPersistentListener(target, method, arg);
+        return button;
+    }
+
     protected static Vector2 Screen(Vector3 world)
     {
         return Camera.main.WorldToScreenPoint(world);
