@@ -31,7 +31,7 @@ public class CutOption : MonoBehaviour {
 			_fruit = value;
 			fruits.Clear();
 			lines.Clear();
-			Transform[] childs = _fruit.GetComponentsInChildren<Transform>();
+			Transform[] childs = _fruit.GetComponentsInChildren<Transform>(true);
 			foreach(Transform child in childs)
 			{
 				if(child.gameObject != _fruit)

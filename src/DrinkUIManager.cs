@@ -106,6 +106,7 @@ public class DrinkUIManager : MonoBehaviour
                 // released before encoding.
                 GameObject.Destroy(screenTexture);
                 byte[] bytes = screenShotTexture.EncodeToJPG();
+                GameObject.Destroy(screenShotTexture);
                 PluginManager.Instance.sharePlugin.SaveImage("Slushy", bytes, bytes.Length);
             }
             else
@@ -137,10 +138,7 @@ public class DrinkUIManager : MonoBehaviour
 
     void OnDestroy()
     {
-        if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
-        {
-            PluginManager.Instance.OnImageSaveFailed -= OnImageSaveFailed;
-            PluginManager.Instance.OnImageSaveSuccessed -= OnImageSaveSuccessed;
-        }
+        PluginManager.Instance.OnImageSaveFailed -= OnImageSaveFailed;
+        PluginManager.Instance.OnImageSaveSuccessed -= OnImageSaveSuccessed;
     }
 }

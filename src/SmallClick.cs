@@ -125,10 +125,10 @@ public class SmallClick : MonoBehaviour, IPointerClickHandler, IMoreGameInterfac
 	{
 		WWW www = new WWW (url);
 		yield return www;
-		if(www.isDone)
+		if(www.isDone && string.IsNullOrEmpty(www.error))
 			sr.texture = www.textureNonReadable;
 
-        if (callBack != null)
+        if (callBack != null && string.IsNullOrEmpty(www.error))
             callBack.Invoke();
         www.Dispose ();
 	}

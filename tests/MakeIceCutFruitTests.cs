@@ -145,10 +145,10 @@ public class MakeIceCutFruitTests : TestScene
         RuntimeAnimatorController controller = new RuntimeAnimatorController();
         EngineHost.AddResource("kiwi/knife", controller);
         GameObject prefab = EngineHost.CreatePrefab("kiwi");
-        // Two slices, and a guide line for each cut.
+        // Two slices, and a guide line for each cut, the lines made hidden.
         foreach (string part in new[] { "slice0", "slice1", "line0", "line1" })
         {
-            Sr(prefab.transform, part);
+            Sr(prefab.transform, part).gameObject.SetActive(!part.StartsWith("line"));
         }
         EngineHost.AddResource("kiwi/kiwi", prefab);
         GameObject knife = Obj(null, "knife", new Vector3(1.5f, 0, 0), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(DragSprite), typeof(Animator), typeof(CutOption));

@@ -105,6 +105,17 @@ public class StoreUnlockTests : TestScene
         Assert.Single(NativeStore.PurchaseRequests);
         EngineHost.RunSeconds(0.1f);
         Assert.Null(GameObject.Find("BlockLayer(Clone)"));
+        // The store begins a new request while the last one's layer waits out its 0.5 s: each
+        // layer goes 0.5 s after its own request ends.
+        PluginManager.Instance.OnProductRequestBegin("restore");
+        EngineHost.RunFrame();
+        PluginManager.Instance.OnProductRequestEnd("restore");
+        EngineHost.RunSeconds(0.2f);
+        PluginManager.Instance.OnProductRequestBegin("restore");
+        EngineHost.RunFrame();
+        PluginManager.Instance.OnProductRequestEnd("restore");
+        EngineHost.RunSeconds(0.6f);
+        Assert.Null(GameObject.Find("BlockLayer(Clone)"));
         Assert.False(UnlockManager.instance.GetUnlockAllContent());
         Assert.True(content.enabled && Locked(decora));
 
