@@ -126,10 +126,12 @@ public class SmallClick : MonoBehaviour, IPointerClickHandler, IMoreGameInterfac
 		WWW www = new WWW (url);
 		yield return www;
 		if(www.isDone && string.IsNullOrEmpty(www.error))
+		{
 			sr.texture = www.textureNonReadable;
 
-        if (callBack != null && string.IsNullOrEmpty(www.error))
-            callBack.Invoke();
+			if (callBack != null)
+				callBack.Invoke();
+		}
         www.Dispose ();
 	}
 }
