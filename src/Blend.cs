@@ -323,7 +323,7 @@ public class Blend : MonoBehaviour,IPointerDownHandler,IPointerUpHandler, IDragH
       if (children[i].name == "ice" || children[i].name == "fruit")
         {
           //解决世界坐标与UGUI坐标问题，将go放入mask下
-           var currentTemp = (GameObject)UnityEngine.Object.Instantiate(go);
+           var currentTemp = UnityEngine.Object.Instantiate(go);
           currentTemp.name = children[i].name;
           currentTemp.GetComponent<Image>().sprite = children[i].sprite;
           currentTemp.transform.SetParent(mask);

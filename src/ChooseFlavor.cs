@@ -247,7 +247,7 @@ public class ChooseFlavor : MonoBehaviour
             });
 
 
-            FlavorItem unlockItem = ((FlavorItem)allItems[willUnlockIndex]);
+            FlavorItem unlockItem = (FlavorItem)allItems[willUnlockIndex];
             unlockItem.enableFlavor();
 
             RectTransform flavonInMechine = unlockItem.FlavorInMachie.GetComponent<RectTransform>();

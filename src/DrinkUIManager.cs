@@ -10,7 +10,7 @@ using UnityEngine.EventSystems;
 /// </summary>
 public class DrinkUIManager : MonoBehaviour
 {
-    private UnityEngine.GameObject PanelColoLayer;
+    private GameObject PanelColoLayer;
     private EventSystem _current;
 
     private Image lockLaye;
@@ -22,7 +22,7 @@ public class DrinkUIManager : MonoBehaviour
         PluginManager.Instance.OnImageSaveFailed += OnImageSaveFailed;
         PluginManager.Instance.OnImageSaveSuccessed += OnImageSaveSuccessed;
         lockLaye = GameObject.Find("lockLaye").GetComponent<Image>();
-        _current = UnityEngine.EventSystems.EventSystem.current;
+        _current = EventSystem.current;
         GameObject upUI = Resources.Load("drink/drinkMenu") as GameObject;
         GameObject uiRoot = GameObject.Instantiate(upUI);
         uiRoot.transform.SetParent(GameObject.Find("Canvas").transform, false);

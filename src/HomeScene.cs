@@ -91,7 +91,7 @@ public class HomeScene : MonoBehaviour
     public void shopClick()
     {
         AudioManager.Instance.PlaySoundEffect("Sound/Click button", 1, 0);
-        GameObject shopUI = Object.Instantiate(Resources.Load("UI/storePrefab") as GameObject) as GameObject;
+        GameObject shopUI = Object.Instantiate(Resources.Load("UI/storePrefab") as GameObject);
         shopUI.transform.SetParent(GameObject.Find("Canvas").transform, false);
     }
 
@@ -105,7 +105,7 @@ public class HomeScene : MonoBehaviour
     public void retausClicl()
     {
         AudioManager.Instance.PlaySoundEffect("Sound/Click button", 1, 0);
-        GameObject reteusUI = Instantiate(Resources.Load("UI/reteusPrefab") as GameObject) as GameObject;
+        GameObject reteusUI = Instantiate(Resources.Load("UI/reteusPrefab") as GameObject);
         reteusUI.transform.SetParent(GameObject.Find("Canvas").transform, false);
     }
 

@@ -212,7 +212,7 @@ public class MixJuice : MonoBehaviour
                     AudioManager.Instance.PlaySoundEffect("Sound/Window pop up");
                     AudioManager.Instance.PlaySoundEffect("Voice/Try automatic food mixer to mix your food even quicker");
                     var obj = Resources.Load("chooseBlender") as GameObject;
-                    chooseTool = (GameObject)Instantiate(obj);
+                    chooseTool = Instantiate(obj);
                     chooseTool.transform.SetParent(GameObject.Find("Canvas").transform, false);
                     for (var i = 0; i <= 1; i++)
                     {
@@ -271,7 +271,7 @@ public class MixJuice : MonoBehaviour
                 var objName = "mixThings/blender" + index;
                 Debug.Log(objName);
                 var obj = Resources.Load(objName) as GameObject;
-                m_blener = (GameObject)Instantiate(obj);
+                m_blener = Instantiate(obj);
                 m_blener.name = "blener";
                 m_blener.transform.SetParent(GameObject.Find("Canvas").transform, false);
                 var blend = m_blener.GetComponentInChildren<Blend>();

@@ -65,7 +65,7 @@ public class SaveFile : MonoBehaviour {
              centerPosInScreen.y - convertSize.y * 0.5f,
              convertSize.x,
              convertSize.y);
-        RenderTexture renderTexture = new RenderTexture((int)Screen.width, (int)Screen.height, 0);
+        RenderTexture renderTexture = new RenderTexture(Screen.width, Screen.height, 0);
         renderTexture.antiAliasing = 8;
         camera.targetTexture = renderTexture;
         camera.Render();

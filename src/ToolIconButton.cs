@@ -169,7 +169,7 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
         AudioManager.Instance.PlaySoundEffect("Sound/draw_success");
         if (iapShopType == IapPopUp.IapShopType.Full_Decora)
         {
-            Transform fxObj = GameObject.Instantiate(UnityEngine.Resources.Load<Transform>("UI/IconParticle 1"));
+            Transform fxObj = GameObject.Instantiate(Resources.Load<Transform>("UI/IconParticle 1"));
             fxObj.transform.SetParent(this.transform);
             fxObj.transform.SetParent(this.transform);
             fxObj.transform.localScale = new Vector3(25, 30, 1);
@@ -178,7 +178,7 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
         }
         else
         {
-            Transform fxObj = GameObject.Instantiate(UnityEngine.Resources.Load<Transform>("UI/IconParticle"));
+            Transform fxObj = GameObject.Instantiate(Resources.Load<Transform>("UI/IconParticle"));
             fxObj.transform.SetParent(this.transform);
             fxObj.transform.SetParent(this.transform);
             fxObj.transform.localScale = new Vector3(50, 50, 1);
@@ -186,7 +186,7 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
             GameObject.Destroy(fxObj.gameObject, 3f);
         }
         
-        DG.Tweening.Sequence seq = DG.Tweening.DOTween.Sequence();
+        Sequence seq = DOTween.Sequence();
         // The second step reads localScale when the sequence is built, before the first tween
         // runs, so the icon returns to its starting scale; with scale 1 it goes to 1.2 and back to
         // 1.
