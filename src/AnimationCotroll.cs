@@ -24,14 +24,12 @@ public class AnimationCotroll : MonoBehaviour
 		/// </summary>
 		public void pourStart ()
 		{
-				ChooseFlavor temScript = GameObject.Find ("GameManager").GetComponent<ChooseFlavor> ();
-				temScript.startFall ();
+				GameObject.Find ("GameManager").GetComponent<ChooseFlavor> ().startFall ();
 		}
 
 		public void moveBackEnd ()
 		{
-				ChooseFlavor temScript = GameObject.Find ("GameManager").GetComponent<ChooseFlavor> ();
-				temScript.moveBackEnd ();
+				GameObject.Find ("GameManager").GetComponent<ChooseFlavor> ().moveBackEnd ();
 
 		}
 }

@@ -259,14 +259,14 @@ public class Blend : MonoBehaviour,IPointerDownHandler,IPointerUpHandler, IDragH
 
     var blener = GameObject.Find("blener").transform;
     //保存当前位置
-    var currentPosition =blener.transform.position;
+    var currentPosition =blener.position;
     // Blender starts 2 units to the right and eases back to its scene position.
-    blener.transform.position =currentPosition+new Vector3(2,0,0);
+    blener.position =currentPosition+new Vector3(2,0,0);
 
-    blener.transform.DOMove(currentPosition, 0.4f).SetEase(Ease.OutBack).OnComplete(() =>
+    blener.DOMove(currentPosition, 0.4f).SetEase(Ease.OutBack).OnComplete(() =>
     {
       //搅拌机到达位置后提示杯子进入
-      GameManager.doJumpFinger(finger, GameObject.Find("blender_cup").transform.position, blener.transform.position, 1.4f);
+      GameManager.doJumpFinger(finger, GameObject.Find("blender_cup").transform.position, blener.position, 1.4f);
     });
   }
 
@@ -383,7 +383,7 @@ public class Blend : MonoBehaviour,IPointerDownHandler,IPointerUpHandler, IDragH
                   //启动finger
                    rotateFinger.GetComponent<Image>().enabled = true;
                   //设定位置跟旋转物体
-                   rotateFinger.transform.position = transform.transform.position;
+                   rotateFinger.position = transform.position;
 
                   //绕Z轴顺时针旋转180度和360度
                    var rotateFingerAction =  DOTween.Sequence();

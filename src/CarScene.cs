@@ -14,7 +14,7 @@ public class CarScene : MonoBehaviour {
         // The skip button appears only after the intro has played through once.
         if (PlayerPrefs.GetInt("btn_skip", 0) == 1)
         {
-            btn_skip.gameObject.SetActive(true);
+            btn_skip.SetActive(true);
         }
 
         AudioManager.Instance.PlaySoundEffect("Sound/Car horn");

@@ -288,8 +288,7 @@ public class DragSprite : MonoBehaviour
         {
             m_currentPosition += (Vector3)dragOffset;
         }
-        Vector3 temp = Vector3.Lerp(dragTarget.position, m_currentPosition, m_dragMoveDamp);
-        dragTarget.position = temp;
+        dragTarget.position = Vector3.Lerp(dragTarget.position, m_currentPosition, m_dragMoveDamp);
         // 回调
         if (null != OnDragAction)
         {

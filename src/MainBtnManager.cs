@@ -139,7 +139,8 @@ public class MainBtnManager : MonoBehaviour
 		});
         this.btn_store.transform.DOMove(this.btnHidePos, time).SetEase(ease).OnComplete(() => {
             this.btn_store.gameObject.SetActive(false);
-        });       		this.btn_pane.transform.DOMove(panPos + new Vector3(0,3.5f,0), time).SetEase(ease).OnComplete(()=>{
+        });
+		this.btn_pane.transform.DOMove(panPos + new Vector3(0,3.5f,0), time).SetEase(ease).OnComplete(()=>{
 			this.btn_pane.gameObject.SetActive (false);
 			isShowing = false;
 		});

@@ -99,7 +99,7 @@ public class MakeIce : MonoBehaviour
     public void showRefigeratorEnd()
     {
         stepChange.enabled = false;
-        refrigerator.gameObject.SetActive(true);
+        refrigerator.SetActive(true);
         // Assigned, so it replaces any earlier handler.
         refrigerator.GetComponent<Frouzen>().frozenEnd = frozenEnd;
     }

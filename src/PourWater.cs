@@ -64,7 +64,7 @@ public class PourWater:MonoBehaviour
         if (jue != null)
         {
             jue.transform.DOKill();
-            jue.gameObject.SetActive(false);
+            jue.SetActive(false);
         }
 
         drag.enabled = false;

@@ -150,7 +150,7 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
         Transform obj = GameObject.Instantiate(Resources.Load<Transform>("UI/MiniIapPopupstorePrefab"));
         obj.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform, false);
         // Starts at zero scale; the popup is left to scale itself in.
-        obj.transform.localScale = Vector3.zero;
+        obj.localScale = Vector3.zero;
         var popup = obj.GetComponent<IapPopUp>();
         popup.shopType = this.iapShopType;
         // The popup calls OnUnlock with this id once the video unlock succeeds.
@@ -170,19 +170,17 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
         if (iapShopType == IapPopUp.IapShopType.Full_Decora)
         {
             Transform fxObj = GameObject.Instantiate(Resources.Load<Transform>("UI/IconParticle 1"));
-            fxObj.transform.SetParent(this.transform);
-            fxObj.transform.SetParent(this.transform);
-            fxObj.transform.localScale = new Vector3(25, 30, 1);
-            fxObj.transform.localPosition = Vector3.zero;
+            fxObj.SetParent(this.transform);
+            fxObj.localScale = new Vector3(25, 30, 1);
+            fxObj.localPosition = Vector3.zero;
             GameObject.Destroy(fxObj.gameObject, 3f);
         }
         else
         {
             Transform fxObj = GameObject.Instantiate(Resources.Load<Transform>("UI/IconParticle"));
-            fxObj.transform.SetParent(this.transform);
-            fxObj.transform.SetParent(this.transform);
-            fxObj.transform.localScale = new Vector3(50, 50, 1);
-            fxObj.transform.localPosition = Vector3.zero;
+            fxObj.SetParent(this.transform);
+            fxObj.localScale = new Vector3(50, 50, 1);
+            fxObj.localPosition = Vector3.zero;
             GameObject.Destroy(fxObj.gameObject, 3f);
         }
         

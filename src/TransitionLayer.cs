@@ -63,7 +63,7 @@ public class TransitionLayer : MonoBehaviour
         // The skip button shows only when the pref "btn_skip" is set to 1.
         if (PlayerPrefs.GetInt("btn_skip", 0) == 1)
         {
-            btn_skip.gameObject.SetActive(true);
+            btn_skip.SetActive(true);
         }
         endCall.gameObject.SetActive(false);
 

@@ -69,7 +69,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return (Transform)m_Components[0]; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_Active; } }
         public bool activeInHierarchy
         {
