@@ -342,7 +342,7 @@ public class ChooseFlavor : MonoBehaviour
         Transform cupTransform = cup.transform;
         AudioManager.Instance.PlaySoundEffect("Voice/Good job");
         // Captures a 298 x 441 image of the cup through CameraIncup, centered on the cup origin.
-        Texture2D cupTexture = SaveFile.saveImage(cupTransform.TransformPoint(new Vector3(0f, 0f, 0f)),
+        Texture2D cupTexture = SaveFile.saveImage(cupTransform.TransformPoint(Vector3.zero),
               new Vector2(298, 441), GameObject.Find("CameraIncup").GetComponent<Camera>(), "slusy.png");
 
 

@@ -134,7 +134,7 @@ public class PourWater:MonoBehaviour
                     drag.enabled = true;
                     drag.backToStart();
                 }
-                this.transform.DORotate(new Vector3(0f, 0f, 0f), 0.3f);
+                this.transform.DORotate(Vector3.zero, 0.3f);
             });
             FallWater.enabled = true;
         });
