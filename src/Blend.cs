@@ -71,18 +71,18 @@ public class Blend : MonoBehaviour,IPointerDownHandler,IPointerUpHandler, IDragH
   //设置这个flavorInner的sprite
   void blendAction()
   {
-    var sprite = flavorInner.GetComponent<Image>();
+    var flavorImage = flavorInner.GetComponent<Image>();
    
     //获取flavorInner对应的flavor图集   ，试一下
     var str = "mixThings/Slushy_animation/" + GameManager.Instance.currentFlavor + 0; 
-    sprite.sprite = Resources.Load<Sprite>(str);
+    flavorImage.sprite = Resources.Load<Sprite>(str);
 
     //颜色色素为程序渐变显示
-    sprite.color = new Color(sprite.color.r,sprite.color.g ,sprite.color.b, 0);
-    sprite.DOFade(0.6f, 1.0f).SetId(blenderActionId);
+    flavorImage.color = new Color(flavorImage.color.r,flavorImage.color.g ,flavorImage.color.b, 0);
+    flavorImage.DOFade(0.6f, 1.0f).SetId(blenderActionId);
     // Delays of 12s line up with the 13s level move that starts at 1s, so fades finish as blending
     // ends.
-    sprite.DOFade(1f, 1.0f).SetId(blenderActionId).SetDelay(12f);
+    flavorImage.DOFade(1f, 1.0f).SetId(blenderActionId).SetDelay(12f);
    
     //从1s开始下移，13s后搅拌结束
     flavorInner.DOAnchorPosY(-55f, 13f).SetId(blenderActionId).SetDelay(1f).OnComplete(mixEnd);
@@ -95,11 +95,11 @@ public class Blend : MonoBehaviour,IPointerDownHandler,IPointerUpHandler, IDragH
     
     //设置图片
     var fruitInnerSprite = Resources.Load<Sprite>("mixThings/Slushy_animation/" + GameManager.Instance.currentFlavor + 3);
-    var fruitSprite = fruitInner0.GetComponent<Image>();
-    fruitSprite.sprite = fruitInnerSprite;
-    fruitSprite.color = new Color(fruitSprite.color.r, fruitSprite.color.g, fruitSprite.color.b, 0);
-    fruitSprite.DOFade(1f, 1.0f).SetId(blenderActionId);
-    fruitSprite.DOFade(0f, 1.0f).SetId(blenderActionId).SetDelay(12f);
+    var fruitInner0Image = fruitInner0.GetComponent<Image>();
+    fruitInner0Image.sprite = fruitInnerSprite;
+    fruitInner0Image.color = new Color(fruitInner0Image.color.r, fruitInner0Image.color.g, fruitInner0Image.color.b, 0);
+    fruitInner0Image.DOFade(1f, 1.0f).SetId(blenderActionId);
+    fruitInner0Image.DOFade(0f, 1.0f).SetId(blenderActionId).SetDelay(12f);
 
 
     var fruitInner1Image = fruitInner1.GetComponent<Image>();
@@ -135,11 +135,11 @@ public class Blend : MonoBehaviour,IPointerDownHandler,IPointerUpHandler, IDragH
     //播音效 
     //10s后播放
 
-    var seq11 = DOTween.Sequence();
-    seq11.SetId(blenderActionId);
+    var voiceAction = DOTween.Sequence();
+    voiceAction.SetId(blenderActionId);
     // 10s of unpaused blending time, not wall-clock time, since this sequence shares the paused
     // id.
-    seq11.AppendInterval(10).AppendCallback(delegate ()
+    voiceAction.AppendInterval(10).AppendCallback(delegate ()
     {
       AudioManager.Instance.PlaySoundEffect("Voice/Your slushy will be ready soon");
     });

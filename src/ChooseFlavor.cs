@@ -164,11 +164,11 @@ public class ChooseFlavor : MonoBehaviour
         Sprite sprite = Resources.Load<Sprite>(GameManager.Instance.cupPath);
         cupImageContain.GetComponent<SpriteRenderer>().sprite = sprite;
 
-        Vector3 will = cup.transform.position;
-        cup.transform.position = will + new Vector3(-3f, -4, 0);
+        Vector3 cupPos = cup.transform.position;
+        cup.transform.position = cupPos + new Vector3(-3f, -4, 0);
 
         // The cup jumps in from 3 left and 4 down; input only returns when it lands.
-        cup.transform.DOJump(will, 2, 1, 0.8f).OnComplete(() =>
+        cup.transform.DOJump(cupPos, 2, 1, 0.8f).OnComplete(() =>
         {
             _currenEventSytem.enabled = true;
             enableFallItem();
@@ -251,11 +251,11 @@ public class ChooseFlavor : MonoBehaviour
             unlockItem.enableFlavor();
 
             RectTransform flavonInMechine = unlockItem.FlavorInMachie.GetComponent<RectTransform>();
-            Vector2 ohmy = flavonInMechine.anchoredPosition;
+            Vector2 flavorPos = flavonInMechine.anchoredPosition;
             // The flavor level starts 211 below and rises to 0 over the same 5 s as the blend cup
             // pour.
-            ohmy.y = -211;
-            flavonInMechine.anchoredPosition = ohmy;
+            flavorPos.y = -211;
+            flavonInMechine.anchoredPosition = flavorPos;
 
             flavonInMechine.DOAnchorPosY(0, 5);
             AudioManager.Instance.PlayMusic("Sound/Pouring juice", 1f, true, false);
@@ -348,8 +348,8 @@ public class ChooseFlavor : MonoBehaviour
 
         _currenEventSytem.enabled = false;
         cupDecoration.SetActive(true);
-        GameObject showCup = GameObject.Find("cupDecorationImage");
-        showCup.GetComponent<Image>().sprite = GameObject.Find("cupImage").GetComponent<SpriteRenderer>().sprite;
+        GameObject cupDecorationImage = GameObject.Find("cupDecorationImage");
+        cupDecorationImage.GetComponent<Image>().sprite = GameObject.Find("cupImage").GetComponent<SpriteRenderer>().sprite;
         cup.SetActive(false);
         // Runs after the capture and the cup sprite copy, which still read the finished cup.
         GameManager.Instance.resetSlushy();

@@ -113,9 +113,9 @@ public class CutFruit : MonoBehaviour {
 	void createKnifeController()
 	{
 		string fruitName = GameManager.Instance.currentFlavor;
-		Object fruitObj = Resources.Load(fruitName + "/knife");
+		Object knifeObj = Resources.Load(fruitName + "/knife");
 		// The cast fails unless the resource at "<flavor>/knife" is an animator controller.
-		knife.CutAnimatorController = (RuntimeAnimatorController)fruitObj;
+		knife.CutAnimatorController = (RuntimeAnimatorController)knifeObj;
 		knife.CutAnimator.enabled = true;
 	}
 

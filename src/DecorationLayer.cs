@@ -556,11 +556,11 @@ public class DecorationLayer : MonoBehaviour
 			{
 				GameObject icon = Instantiate(iconTemp);
 				icon.transform.SetParent(iconContent);
-				RawImage ig = icon.transform.Find("check").GetComponent<RawImage>();
+				RawImage checkImage = icon.transform.Find("check").GetComponent<RawImage>();
 
 				// Icon textures are loaded by index as name + i. This relies on the folder's
 				// assets being named with consecutive indices starting at 0.
-				ig.texture = Resources.Load<Texture2D>("decorations/icon/" + name + "/" + name + i);
+				checkImage.texture = Resources.Load<Texture2D>("decorations/icon/" + name + "/" + name + i);
 				icon.transform.localScale = Vector3.one;
 				icon.transform.localPosition = Vector3.zero;
 				icon.name = name + i;
@@ -646,9 +646,9 @@ public class DecorationLayer : MonoBehaviour
 			int ret = PlayerPrefs.GetInt("isGotoRetaus", 0);
 			if (isEnddShowRetaus && ret != 1)
 			{
-				GameObject rrPre = Instantiate(Resources.Load("UI/reteusPrefab") as GameObject);
-				rrPre.transform.SetParent(GameObject.FindWithTag("Canvas").transform, false);
-				RetausManager retausManager = rrPre.GetComponent<RetausManager>();
+				GameObject retausPopup = Instantiate(Resources.Load("UI/reteusPrefab") as GameObject);
+				retausPopup.transform.SetParent(GameObject.FindWithTag("Canvas").transform, false);
+				RetausManager retausManager = retausPopup.GetComponent<RetausManager>();
 
 				retausManager.showEnd = () =>
 				{

@@ -66,12 +66,12 @@ public class MixJuice : MonoBehaviour
         AudioManager.Instance.PlaySoundEffect("Sound/Tools slide in and out");
         // Two prefabs are tried for the flavour: its plain name and the name with "1" appended.
         // Either may be absent, and that pile is then skipped.
-        var ff = Resources.Load(GameManager.Instance.currentFlavor) as GameObject;
-        var ff1 = Resources.Load(GameManager.Instance.currentFlavor+"1") as GameObject;
+        var fruitPrefab = Resources.Load(GameManager.Instance.currentFlavor) as GameObject;
+        var fruitPrefab1 = Resources.Load(GameManager.Instance.currentFlavor+"1") as GameObject;
 
-        if (ff != null) {
+        if (fruitPrefab != null) {
             for (var i = 0; i < 10; i++) {
-                GameObject obj = Instantiate<GameObject>(ff);
+                GameObject obj = Instantiate<GameObject>(fruitPrefab);
                 // The child name "fruit" is matched later to pick out the pieces that stay in the
                 // cup, so it must not change.
                 obj.name = "fruit";
@@ -82,9 +82,9 @@ public class MixJuice : MonoBehaviour
                 obj.transform.localPosition = Vector3.zero + new Vector3(Random.value - 0.5f, 0.7f + Random.value * 0.3f,0);
             }
         }
-        if (ff1 != null) {
+        if (fruitPrefab1 != null) {
             for (var i = 0; i < 6; i++) {
-                GameObject fruit = Instantiate<GameObject>(ff1);
+                GameObject fruit = Instantiate<GameObject>(fruitPrefab1);
                 fruit.transform.SetParent(fruitBowl,true);
                 fruit.name = "fruit";
                 fruit.GetComponent<SpriteRenderer>().sortingLayerName = "UILayer";
@@ -154,8 +154,8 @@ public class MixJuice : MonoBehaviour
             fruitBowl.GetComponent<DragSprite>().enabled = false;
         }
 
-        var ss = drag.GetComponentsInChildren<SpriteRenderer>();
-        foreach (var s in ss)
+        var renderers = drag.GetComponentsInChildren<SpriteRenderer>();
+        foreach (var s in renderers)
         {
             // Raising the sorting order by 4 draws the pouring bowl and its contents over the cup.
             s.sortingOrder += 4;
@@ -180,11 +180,11 @@ public class MixJuice : MonoBehaviour
     {
         var animator = hideNode.GetComponent<Animator>();
         animator.enabled = false;
-        var ss = hideNode.GetComponentsInChildren<SpriteRenderer>();
+        var renderers = hideNode.GetComponentsInChildren<SpriteRenderer>();
         int i = 0;
         // The counter i spreads the sorting orders so the transferred pieces stack in a fixed
         // order; the shadow is left out.
-        foreach (var s in ss)
+        foreach (var s in renderers)
         {
             if (s.name == "fruit" || s.name == "ice")
             {

@@ -27,13 +27,13 @@ public class PourWater:MonoBehaviour
        
         // GetComponentsInChildren includes the parent itself, so it is skipped; every other
         // descendant becomes a cup to fill, hidden at zero scale.
-        Transform[] sun=modle.GetComponentsInChildren<Transform>();
-        foreach(Transform sun1 in sun)
+        Transform[] children=modle.GetComponentsInChildren<Transform>();
+        foreach(Transform child in children)
         {
-            if(sun1.gameObject!=modle)
+            if(child.gameObject!=modle)
             {
-                sun1.transform.localScale = Vector3.zero;
-                waterInModles.Add(sun1);
+                child.localScale = Vector3.zero;
+                waterInModles.Add(child);
             }
 
         }
@@ -59,12 +59,12 @@ public class PourWater:MonoBehaviour
 
     protected void OnEndDragAction(DragSprite drag)
     {
-        var jue = GameObject.Find("finger");
+        var finger = GameObject.Find("finger");
 
-        if (jue != null)
+        if (finger != null)
         {
-            jue.transform.DOKill();
-            jue.SetActive(false);
+            finger.transform.DOKill();
+            finger.SetActive(false);
         }
 
         drag.enabled = false;
