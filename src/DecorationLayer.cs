@@ -235,10 +235,10 @@ public class DecorationLayer : MonoBehaviour
 				cuprec.DOAnchorPosY(cuprec.anchoredPosition.y - 110, 0.8f);
 
 				DragSprite[] drags = strawCup.GetComponentsInChildren<DragSprite>();
-				Vector3 pos = strawCup.transform.position;
-				strawCup.transform.position = pos + new Vector3(3, -6, 0);
+				Vector3 pos = strawCup.position;
+				strawCup.position = pos + new Vector3(3, -6, 0);
 				AudioManager.Instance.PlaySoundEffect("Voice/Choose your favorite Straw");
-				strawCup.transform.DOJump(pos, 2, 1, 0.8f).OnComplete(() =>
+				strawCup.DOJump(pos, 2, 1, 0.8f).OnComplete(() =>
 				{
 					AudioManager.Instance.PlaySoundEffect("Sound/Tools slide in and out");
 					_curentEventSystem.enabled = true;
@@ -254,12 +254,12 @@ public class DecorationLayer : MonoBehaviour
 					{
 
 						finger.GetComponent<Image>().enabled = true;
-						finger.position = strawCup.transform.position;
+						finger.position = strawCup.position;
 					}).
 					Append(finger.DOJump(cup.transform.position + new Vector3(0, 1.5f, 1), 2.5f, 1, 2)).
 					 AppendCallback(() =>
 					 {
-						 finger.position = strawCup.transform.position;
+						 finger.position = strawCup.position;
 						 finger.GetComponent<Image>().enabled = false;
 					 }).
 					AppendInterval(1).

@@ -89,7 +89,7 @@ public class MainBtnManager : MonoBehaviour
 	private void show()
 	{
         // The pane starts 3.5 units above its resting position and drops into place.
-        this.btn_pane.transform.position = panPos + new Vector3(0,3.5f,0);
+        this.btn_pane.position = panPos + new Vector3(0,3.5f,0);
 		Ease ease = Ease.OutExpo;
 		int n = 0;
         Vector3 toPosition;
@@ -115,7 +115,7 @@ public class MainBtnManager : MonoBehaviour
         this.btn_store.gameObject.SetActive(true);
         this.btn_store.transform.DOMove(this.endPos[n], 0.4f).SetEase(ease);
         this.btn_pane.gameObject.SetActive(true);
-		this.btn_pane.transform.DOMove(toPosition, 0.4f).SetEase(ease).OnComplete(()=>{
+		this.btn_pane.DOMove(toPosition, 0.4f).SetEase(ease).OnComplete(()=>{
 			isShowing = false;
 		});
 	}
@@ -140,7 +140,7 @@ public class MainBtnManager : MonoBehaviour
         this.btn_store.transform.DOMove(this.btnHidePos, time).SetEase(ease).OnComplete(() => {
             this.btn_store.gameObject.SetActive(false);
         });
-		this.btn_pane.transform.DOMove(panPos + new Vector3(0,3.5f,0), time).SetEase(ease).OnComplete(()=>{
+		this.btn_pane.DOMove(panPos + new Vector3(0,3.5f,0), time).SetEase(ease).OnComplete(()=>{
 			this.btn_pane.gameObject.SetActive (false);
 			isShowing = false;
 		});

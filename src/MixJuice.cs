@@ -263,7 +263,7 @@ public class MixJuice : MonoBehaviour
 
             // The cup moves to x = -1.6 to make room for the blender. Only after it arrives is it
             // made draggable and its drop linked to the blender's cupDragEnd.
-            blenderCup.transform.DOMoveX(-1.6f, 0.5f).OnComplete(() =>
+            blenderCup.DOMoveX(-1.6f, 0.5f).OnComplete(() =>
             {
                 var drag = blenderCup.GetComponent<DragSprite>();
                 drag.enabled = true;
